@@ -31,7 +31,7 @@ namespace ArcGIS.Desktop.AddIns.Internal
 
             // The view model reads the signatures once here, so the dialog shows the package state
             // as of construction.
-            var viewModel = new MainDlgViewModel(regHandler);
+            var viewModel = new ArcGIS.Desktop.Internal.AddIns.MainDlgViewModel(regHandler);
             this.DataContext = viewModel;
             // The licence text is loaded on Loaded because EULATextBox must exist and be templated
             // before its selection can take RTF content.
