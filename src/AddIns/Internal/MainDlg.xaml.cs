@@ -224,8 +224,8 @@ namespace ArcGIS.Desktop.AddIns.Internal
             _vm = vm;
         }
         /// <summary>
-        /// The command is disabled when nothing is selected. CanExecuteChanged is never raised, so
-        /// WPF only re-queries it on its own triggers.
+        /// The command is disabled when nothing is selected. CanExecuteChanged follows
+        /// CommandManager.RequerySuggested, so WPF re-queries it when the selection changes.
         /// </summary>
         public bool CanExecute(object parameter)
         {
@@ -236,7 +236,11 @@ namespace ArcGIS.Desktop.AddIns.Internal
             return true;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public void Execute(object parameter)
         {

@@ -22,7 +22,11 @@ namespace ArcGIS.Desktop.Internal.AddIns
       return true;
     }
 
-    public event EventHandler CanExecuteChanged;
+    public event EventHandler CanExecuteChanged
+    {
+      add { CommandManager.RequerySuggested += value; }
+      remove { CommandManager.RequerySuggested -= value; }
+    }
 
     /// <summary>
     /// Callers must check CanExecute first; with no view model or no selection this throws
