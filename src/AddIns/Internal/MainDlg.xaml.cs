@@ -2,15 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
-using System.Linq;
-using System.Security;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
-using ArcGIS.Desktop.AddIns.Properties;
 
 namespace ArcGIS.Desktop.AddIns.Internal
 {
@@ -35,7 +30,7 @@ namespace ArcGIS.Desktop.AddIns.Internal
             this.DataContext = viewModel;
             // The licence text is loaded on Loaded because EULATextBox must exist and be templated
             // before its selection can take RTF content.
-            this.Loaded += new System.Windows.RoutedEventHandler(this.MainDlg_Loaded);
+            this.Loaded += MainDlg_Loaded;
             _eulaText = eulaText;
         }
 
@@ -51,8 +46,8 @@ namespace ArcGIS.Desktop.AddIns.Internal
                 EULATextBox.IsReadOnly = true;
 
                 // text normally comes from a resource file in Unicode format so need to convert to stream as rtf format
-                var ms = new MemoryStream(UnicodeEncoding.Default.GetBytes(_eulaText));
-                this.EULATextBox.Selection.Load(ms, System.Windows.DataFormats.Rtf);
+                var ms = new MemoryStream(Encoding.Default.GetBytes(_eulaText));
+                this.EULATextBox.Selection.Load(ms, DataFormats.Rtf);
             }
         }
 
