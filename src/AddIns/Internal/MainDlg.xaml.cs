@@ -75,7 +75,7 @@ namespace ArcGIS.Desktop.AddIns.Internal
     {
         private ShowCertCmd _showCertCmd;
         private RegistrationHandler _handler;
-        internal System.Collections.ObjectModel.ReadOnlyCollection<DigitalSignature> _sigs;
+        internal ReadOnlyCollection<DigitalSignature> _sigs;
 
         public MainDlgViewModel(RegistrationHandler regHandler)
         {
@@ -136,13 +136,13 @@ namespace ArcGIS.Desktop.AddIns.Internal
         public string VersionLabel { get { return Properties.Resources.Version; } }
         public string Description { get { return _handler.Description; } }
         public string DescriptionLabel { get { return Properties.Resources.Description; } }
-        public System.Collections.ObjectModel.ReadOnlyCollection<DigitalSignature> SignedBy { get { return _sigs; } }
+        public ReadOnlyCollection<DigitalSignature> SignedBy { get { return _sigs; } }
         public string SignedByLabel { get { return Properties.Resources.SignedBy; } }
         /// <summary>
         /// A new collection is built on every read, one entry per signature in the same order as
         /// SignedBy. For example, two signatures give two short dates in the UI culture.
         /// </summary>
-        public System.Collections.ObjectModel.ReadOnlyCollection<string> SignedDate
+        public ReadOnlyCollection<string> SignedDate
         {
             get
             {
@@ -150,10 +150,9 @@ namespace ArcGIS.Desktop.AddIns.Internal
                     return null;
 
                 ObservableCollection<string> dates = new ObservableCollection<string>();
-                foreach (var _sig in _sigs)
+                foreach (var sig in _sigs)
                 {
-                    DateTime date = _sig.Date;
-                    dates.Add(date.ToString("d", Thread.CurrentThread.CurrentUICulture));
+                    dates.Add(sig.Date.ToString("d", Thread.CurrentThread.CurrentUICulture));
                 }
                 return new ReadOnlyObservableCollection<string>(dates);
             }
